@@ -282,7 +282,7 @@ namespace EncodingTool
         {
             // Lookarounds return only the body between "&#" and ";", so "&#65;&#x42;" yields "65"
             // and "x42"; text outside references is dropped, not copied.
-            Regex reg = new Regex(@"(?<=&#)(\d|x)+(?=;)");
+            Regex reg = new Regex(@"(?<=&#)(\d+|x[0-9a-fA-F]+)(?=;)");
             MatchCollection mcs = reg.Matches(code);
             // Capacity is a quarter of the input length, sized for a few chars per reference; the
             // builder grows if needed.
@@ -290,8 +290,8 @@ namespace EncodingTool
             int val;
             foreach (Match fit in mcs)
             {
-                // Body starting with "x" is hex ("x42" -> 66 -> 'B'); a body like "4x2" or a value
-                // too large for int fails to parse and is skipped silently.
+                // Body starting with "x" is hex ("x42" -> 66 -> 'B'); a body like "4x2" never
+                // matches, and a value too large for int fails to parse and is skipped silently.
                 bool parsed = fit.Value.StartsWith("x")
                     ? int.TryParse(fit.Value.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out val)
                     : int.TryParse(fit.Value, out val);
