@@ -21,12 +21,12 @@ namespace EncodingTool
     public partial class MainWindow : Window
     {
         private ThreadStart _hideThread;
-        private string _aText = Properties.Resources.OrgText;
-        private string _bText = Properties.Resources.EcdText;
-        private Brush _aBrush = Brushes.Black;
-        private Brush _bBrush = Brushes.Silver;
-        private double _aSize = 12;
-        private double _bSize = 24;
+        private string _orgHint = Properties.Resources.OrgText;
+        private string _ecdHint = Properties.Resources.EcdText;
+        private Brush _textBrush = Brushes.Black;
+        private Brush _hintBrush = Brushes.Silver;
+        private double _textSize = 12;
+        private double _hintSize = 24;
         private AutoResetEvent _startHandel = new AutoResetEvent(false);
 
         public MainWindow()
@@ -37,14 +37,14 @@ namespace EncodingTool
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             //设置原始文本框
-            this.TBX_Org.Text = _aText;
-            this.TBX_Org.Foreground = _bBrush;
-            this.TBX_Org.FontSize = _bSize;
+            this.TBX_Org.Text = _orgHint;
+            this.TBX_Org.Foreground = _hintBrush;
+            this.TBX_Org.FontSize = _hintSize;
 
             //设置编码文本框
-            this.TBX_Encoded.Text = _bText;
-            this.TBX_Encoded.Foreground = _bBrush;
-            this.TBX_Encoded.FontSize = _bSize;
+            this.TBX_Encoded.Text = _ecdHint;
+            this.TBX_Encoded.Foreground = _hintBrush;
+            this.TBX_Encoded.FontSize = _hintSize;
 
             //设置字符编码下拉框
             EncodingInfo[] encods = Encoding.GetEncodings();
@@ -161,20 +161,20 @@ namespace EncodingTool
             {//如果是获得焦点，则隐藏默认文字，还原字体大小
                 // Hint text is recognised by value, so a user who types exactly a hint string will
                 // see it cleared on focus and treated as empty by the buttons.
-                if (text == _aText || text == _bText)
+                if (text == _orgHint || text == _ecdHint)
                 {
                     tbs.Text = "";
-                    tbs.Foreground = _aBrush;
-                    tbs.FontSize = _aSize;
+                    tbs.Foreground = _textBrush;
+                    tbs.FontSize = _textSize;
                 }
             }
             else if (!tbs.IsFocused && text == "")
             {//如果失去焦点，则显示默认文本，修改字体大小
                 // The hint is picked by control name; renaming TBX_Org in XAML makes the box get
                 // the encoded-text hint instead.
-                tbs.Text = tbs.Name == "TBX_Org" ? _aText : _bText;
-                tbs.Foreground = _bBrush;
-                tbs.FontSize = _bSize;
+                tbs.Text = tbs.Name == "TBX_Org" ? _orgHint : _ecdHint;
+                tbs.Foreground = _hintBrush;
+                tbs.FontSize = _hintSize;
             }
         }
 
@@ -188,7 +188,7 @@ namespace EncodingTool
             string str = TBX_Org.Text;
             // Comparing with the hint text is the only empty check; after the box loses focus an
             // empty box holds the hint again.
-            if (str != _aText)
+            if (str != _orgHint)
             {
                 if (CHB_ToBase64.IsChecked.Value)
                 {
@@ -198,8 +198,8 @@ namespace EncodingTool
                 {
                     TBX_Encoded.Text = StringToCode(str);
                 }
-                TBX_Encoded.Foreground = _aBrush;
-                TBX_Encoded.FontSize = _aSize;
+                TBX_Encoded.Foreground = _textBrush;
+                TBX_Encoded.FontSize = _textSize;
             }
             else
             {
@@ -216,7 +216,7 @@ namespace EncodingTool
         private void BTN_Decode_Click(object sender, RoutedEventArgs e)
         {
             string str = TBX_Encoded.Text;
-            if (str != _bText)
+            if (str != _ecdHint)
             {
                 if (CHB_ToBase64.IsChecked.Value)
                 {
@@ -239,8 +239,8 @@ namespace EncodingTool
                 {
                     TBX_Org.Text = CodeToString(str);
                 }
-                TBX_Org.Foreground = _aBrush;
-                TBX_Org.FontSize = _aSize;
+                TBX_Org.Foreground = _textBrush;
+                TBX_Org.FontSize = _textSize;
 
             }
             else
@@ -368,7 +368,7 @@ namespace EncodingTool
         private void BTN_URLEncode_Click(object sender, RoutedEventArgs e)
         {
             string str = TBX_Org.Text;
-            if (str != _aText)
+            if (str != _orgHint)
             {
                 if (CHB_ToBase64.IsChecked.Value)
                 {
@@ -381,8 +381,8 @@ namespace EncodingTool
                     // HTML mode ignores the selected encoding.
                     TBX_Encoded.Text = HttpUtility.HtmlEncode(str);
                 }
-                TBX_Encoded.Foreground = _aBrush;
-                TBX_Encoded.FontSize = _aSize;
+                TBX_Encoded.Foreground = _textBrush;
+                TBX_Encoded.FontSize = _textSize;
             }
             else
             {
@@ -399,7 +399,7 @@ namespace EncodingTool
         private void BTN_URLDecode_Click(object sender, RoutedEventArgs e)
         {
             string str = TBX_Encoded.Text;
-            if (str != _bText)
+            if (str != _ecdHint)
             {
                 if (CHB_ToBase64.IsChecked.Value)
                 {
@@ -409,8 +409,8 @@ namespace EncodingTool
                 {
                     TBX_Org.Text = HttpUtility.HtmlDecode(str);
                 }
-                TBX_Org.Foreground = _aBrush;
-                TBX_Org.FontSize = _aSize;
+                TBX_Org.Foreground = _textBrush;
+                TBX_Org.FontSize = _textSize;
 
             }
             else
