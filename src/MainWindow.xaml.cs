@@ -260,12 +260,10 @@ namespace EncodingTool
             // Capacity guess of 5 chars per input char; "&#65;" is exactly 5, longer codes just
             // let the builder grow.
             StringBuilder sb = new StringBuilder(str.Length * 5);
-            char ch;
-            foreach (var item in str)
+            foreach (char ch in str)
             {
                 // Each UTF-16 code unit is written separately, so a character outside the BMP
                 // becomes two references, one per surrogate, e.g. "&#55357;&#56832;".
-                ch = (char)item;
                 sb.Append("&#");
                 sb.Append((int)ch);
                 sb.Append(';');
