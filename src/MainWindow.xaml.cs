@@ -118,7 +118,7 @@ namespace EncodingTool
                 }
                 // Label is owned by the UI thread, so clearing it must go through its Dispatcher;
                 // Invoke blocks this thread until the UI thread runs it.
-                LB_Message.Dispatcher.Invoke((ThreadStart)(() => { LB_Message.Content = ""; }));
+                LB_Message.Dispatcher.Invoke(() => { LB_Message.Content = ""; });
             }
         }
 
